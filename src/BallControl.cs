@@ -91,6 +91,7 @@ public class BallControl : NetworkBehaviour
         // Extra guard so the SyncVars are only written where the server is running.
         if (!NetworkServer.active) { return; }
         controller = Collider.gameObject;
+        lastController = Collider.gameObject;
         isControlled = true;
     }
 }

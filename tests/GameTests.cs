@@ -93,6 +93,16 @@ public class GameTests
     }
 
     [Fact]
+    public void AGoalWithALooseBallTurnsTheCameraToTheLastController()
+    {
+        Pitch.Run("join");
+        Pitch.Run("touch Player1");
+        Pitch.Run("enter LineLeft");
+        Assert.Contains("| home 1 away 0 |", Pitch.Run("enter GoalTriggerTop"));
+        Assert.Equal("Player1", CameraTarget);
+    }
+
+    [Fact]
     public void AThrowInFreesTheBallWhereItCrossedAndAGoalKickFromItsEnd()
     {
         Pitch.Run("join");
