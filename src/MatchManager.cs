@@ -173,6 +173,7 @@ public class MatchManager : NetworkBehaviour
             isPlaying = false;
             isExtraTime = false;
             RpcKickOff();
+            isPlaying = false;
         }
     }
 

@@ -78,6 +78,18 @@ public class GameTests
     }
 
     [Fact]
+    public void TheClockStopsAtFullTime()
+    {
+        match.min = 86;
+        match.sec = 58;
+        Assert.StartsWith("<color=#FF7B7B>86:59 +1</color> |", Pitch.Run("wait 0.04"));
+        match.min = 91;
+        match.sec = 14;
+        Assert.StartsWith("<color=#FFF>91:15</color> |", Pitch.Run("wait 0.04"));
+        Assert.StartsWith("<color=#FFF>91:15</color> |", Pitch.Run("wait 1"));
+    }
+
+    [Fact]
     public void AGoalScoresStopsTheClockAndTheKickOffRestartsPlay()
     {
         Pitch.Run("join");
