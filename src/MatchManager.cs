@@ -129,14 +129,14 @@ public class MatchManager : NetworkBehaviour
         }
 
         // One second before each half's regular end, stoppage minutes are fixed from the seconds
-        // accumulated in extra. extra / 60 is integer division, so 105 seconds gives 1 minute. No
+        // accumulated in extra, rounded to the nearest minute, so 105 seconds gives 2 minutes. No
         // accumulated time still gives 1 minute.
         if (min == 41 && sec == 59)
         {
             isExtraTime = true;
 
             if (extra != 0)
-                officialExtra = (int)Mathf.Round(extra / 60);
+                officialExtra = (int)Mathf.Round(extra / 60f);
             else
                 officialExtra = 1;
         }
@@ -146,7 +146,7 @@ public class MatchManager : NetworkBehaviour
             isExtraTime = true;
 
             if (extra != 0)
-                officialExtra = (int)Mathf.Round(extra / 60);
+                officialExtra = (int)Mathf.Round(extra / 60f);
             else
                 officialExtra = 1;
         }

@@ -78,6 +78,16 @@ public class GameTests
     }
 
     [Fact]
+    public void StoppageMinutesAreRoundedFromTheGatheredSeconds()
+    {
+        for (int i = 0; i < 7; i++)
+            Pitch.Run("enter LineLeft");
+        match.min = 41;
+        match.sec = 58;
+        Assert.StartsWith("<color=#FF7B7B>41:59 +2</color> |", Pitch.Run("wait 0.04"));
+    }
+
+    [Fact]
     public void TheClockStopsAtFullTime()
     {
         match.min = 86;
