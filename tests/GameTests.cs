@@ -20,6 +20,14 @@ public class GameTests
 
     static string Text(string name) => GameObject.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
 
+    // Sets the clock and runs frames until the next second is shown.
+    string ClockFrom(int min, int sec)
+    {
+        match.min = min;
+        match.sec = sec;
+        return Pitch.Run("wait 0.04");
+    }
+
     static string CameraTarget => Camera.main.GetComponent<CameraFollow>().target.gameObject.name;
 
     [Fact]
@@ -68,12 +76,8 @@ public class GameTests
     public void TheClockCountsAndShowsStoppageUntilHalfTime()
     {
         Assert.StartsWith("<color=#FFF>00:01</color> |", Pitch.Run("wait 0.04"));
-        match.min = 41;
-        match.sec = 58;
-        Assert.StartsWith("<color=#FF7B7B>41:59 +1</color> |", Pitch.Run("wait 0.04"));
-        match.min = 46;
-        match.sec = 19;
-        Assert.StartsWith("<color=#FFF>45:00</color> |", Pitch.Run("wait 0.04"));
+        Assert.StartsWith("<color=#FF7B7B>41:59 +1</color> |", ClockFrom(41, 58));
+        Assert.StartsWith("<color=#FFF>45:00</color> |", ClockFrom(46, 19));
         Assert.StartsWith("<color=#FFF>45:01</color> |", Pitch.Run("wait 0.04"));
     }
 
@@ -82,20 +86,14 @@ public class GameTests
     {
         for (int i = 0; i < 7; i++)
             Pitch.Run("enter LineLeft");
-        match.min = 41;
-        match.sec = 58;
-        Assert.StartsWith("<color=#FF7B7B>41:59 +2</color> |", Pitch.Run("wait 0.04"));
+        Assert.StartsWith("<color=#FF7B7B>41:59 +2</color> |", ClockFrom(41, 58));
     }
 
     [Fact]
     public void TheClockStopsAtFullTime()
     {
-        match.min = 86;
-        match.sec = 58;
-        Assert.StartsWith("<color=#FF7B7B>86:59 +1</color> |", Pitch.Run("wait 0.04"));
-        match.min = 91;
-        match.sec = 14;
-        Assert.StartsWith("<color=#FFF>91:15</color> |", Pitch.Run("wait 0.04"));
+        Assert.StartsWith("<color=#FF7B7B>86:59 +1</color> |", ClockFrom(86, 58));
+        Assert.StartsWith("<color=#FFF>91:15</color> |", ClockFrom(91, 14));
         Assert.StartsWith("<color=#FFF>91:15</color> |", Pitch.Run("wait 1"));
     }
 
