@@ -18,8 +18,6 @@ public class GameTests
 
     static GameObject Ball => GameObject.Find("Ball");
 
-    static string Text(string name) => GameObject.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
-
     // Sets the clock and runs frames until the next second is shown.
     string ClockFrom(int min, int sec)
     {
