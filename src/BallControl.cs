@@ -63,10 +63,9 @@ public class BallControl : NetworkBehaviour
             Vector3 actionPos = controller.transform.Find("ActionController").transform.position;
             // A factor of 0.3 each frame closes 30% of the remaining gap, so the ball trails the
             // player slightly rather than snapping.
-            transform.position = Vector3.Lerp(transform.position, new Vector3(actionPos.x, actionPos.y, (actionPos.z)), 0.3f);
+            transform.position = Vector3.Lerp(transform.position, actionPos, 0.3f);
         }
 
-        Ray ray = new Ray(transform.position, Camera.main.transform.position - transform.position);
         RaycastHit hit;
         Vector3 fwd = this.gameObject.transform.position - Camera.main.transform.position;
 

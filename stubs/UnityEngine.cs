@@ -195,11 +195,6 @@ namespace UnityEngine
         }
     }
 
-    public struct Ray
-    {
-        public Ray(Vector3 origin, Vector3 direction) { }
-    }
-
     public struct RaycastHit
     {
         public Collider collider;
