@@ -85,12 +85,12 @@ public class BallControl : NetworkBehaviour
     }
 
     [ServerCallback]
-    void BallChangeControl(GameObject Collider)
+    void BallChangeControl(GameObject Player)
     {
         // Extra guard so the SyncVars are only written where the server is running.
         if (!NetworkServer.active) { return; }
-        controller = Collider.gameObject;
-        lastController = Collider.gameObject;
+        controller = Player.gameObject;
+        lastController = Player.gameObject;
         isControlled = true;
     }
 }
