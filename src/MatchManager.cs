@@ -187,7 +187,7 @@ public class MatchManager : NetworkBehaviour
         GameObject.FindGameObjectWithTag("Ball").GetComponent<BallControl>().isControlled = false;
         GameObject.FindGameObjectWithTag("Ball").GetComponent<Rigidbody>().velocity = Vector3.zero;
         GameObject.FindGameObjectWithTag("Ball").GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
-        GameObject.FindGameObjectWithTag("Ball").transform.position = new Vector3(0, 0, 0);
+        GameObject.FindGameObjectWithTag("Ball").transform.position = Vector3.zero;
         Camera.main.GetComponent<CameraFollow>().ResetPos();
 
         isPlaying = true;
