@@ -128,7 +128,7 @@ public class MatchManager : NetworkBehaviour
             min = min + 1;
         }
 
-        // One second before each half's regular end, stoppage minutes are fixed from the seconds
+        // At 41:59 and 86:59, stoppage minutes are fixed from the seconds
         // accumulated in extra, rounded to the nearest minute, so 105 seconds gives 2 minutes. No
         // accumulated time still gives 1 minute.
         if (min == 41 && sec == 59)
