@@ -216,9 +216,9 @@ public class MatchManager : NetworkBehaviour
     }
 
     [ClientRpc]
-    void RpcChangeScore(string Object, int Score)
+    void RpcChangeScore(string ScoreText, int Score)
     {
-        GameObject.Find(Object).GetComponent<TextMeshProUGUI>().text = Score.ToString();
+        GameObject.Find(ScoreText).GetComponent<TextMeshProUGUI>().text = Score.ToString();
 
         goalCinematic = true;
         // If no one holds the ball, the celebration camera follows the last player who controlled
